@@ -1,0 +1,41 @@
+using System;
+using System.IO.Pipes;
+using System.Text;
+
+namespace MelneNo
+{
+    /// <summary>
+    /// Sends one UTF-8 message per call over a fresh connection; the write finishes on a callback
+    /// thread.
+    /// </summary>
+    class PipeClient
+    {
+        public void Send(string SendStr, string PipeName, int TimeOut = 1000)
+        {
+            try
+            {
+                var clientPipe = new NamedPipeClientStream(".", PipeName, PipeDirection.Out, PipeOptions.Asynchronous);
+                // Throws TimeoutException after TimeOut milliseconds when no server listens; that
+                // case is dropped silently.
+                clientPipe.Connect(TimeOut);
+                byte[] m = Encoding.UTF8.GetBytes(SendStr);
+                clientPipe.BeginWrite(m, 0, m.Length, AsyncSend, clientPipe);
+            }
+            catch (TimeoutException ){}
+        }
+
+        private void AsyncSend(IAsyncResult iar)
+        {
+            try
+            {
+                var pipeStream = (NamedPipeClientStream)iar.AsyncState;
+                // The callback owns the stream and closes it once the write completes.
+                pipeStream.EndWrite(iar);
+                pipeStream.Flush();
+                pipeStream.Close();
+                pipeStream.Dispose();
+            }
+            catch (Exception) { }
+        }
+    }
+}
