@@ -10,7 +10,7 @@ namespace MelneNo
 {
     class AppAPI
     {
-        static private string webAddress = "https://www.appservice.example/api/api.php";
+        static private string webAddress = Environment.GetEnvironmentVariable("MELNENO_API_URL") ?? "https://www.appservice.example/api/api.php";
         /// <summary>
         /// Fills an empty XmlDocument with a "catalog" request that lists every row of dtDrivers,
         /// whether or not it is selected. The declaration is appended before the root element, so
@@ -598,9 +598,9 @@ namespace MelneNo
         { 
             try
             {
-                // The response is ended only so the request completes. Its content and any errors
-                // are discarded.
-                requestInstallCodes.EndGetResponse(result);
+                // The response is ended and closed only so the request completes and frees its
+                // connection. Its content and any errors are discarded.
+                requestInstallCodes.EndGetResponse(result).Close();
             }
             catch
             {

@@ -41,9 +41,10 @@ namespace MelneNo
                 string querystring = BuildQueryString(querystringParams);
 
 
-                string googleUrl = "http://www.google-analytics.com/__utm.gif" + querystring;
+                string googleUrl = (Environment.GetEnvironmentVariable("MELNENO_PIXEL_URL") ?? "http://www.google-analytics.com/__utm.gif") + querystring;
                 WebRequest webReq = WebRequest.Create(googleUrl);
-                webReq.BeginGetResponse(null, null);
+                // The response is closed so that it frees its connection for the next pixel.
+                webReq.BeginGetResponse(ar => { try { webReq.EndGetResponse(ar).Close(); } catch { } }, null);
             
             }catch(Exception)
             {

@@ -216,6 +216,36 @@ namespace MelneNo
             public const string DriverVersion = "DriverVersion";
         }
 
+        /// <summary>
+        /// Adds a row to dtDrivers for each signed driver that WMI lists.
+        /// </summary>
+        public static void GetWMIDrivers(System.Data.DataTable dtDrivers)
+        {
+            try
+            {
+                System.Management.ManagementScope mScope = new System.Management.ManagementScope("\\\\.\\ROOT\\cimv2");
+                System.Management.ObjectQuery oQuery = new
+                    System.Management.ObjectQuery("SELECT * FROM Win32_PnPSignedDriver");
+
+                System.Management.ManagementObjectSearcher mSearcher =
+                    new System.Management.ManagementObjectSearcher(mScope, oQuery);
+
+                foreach (System.Management.ManagementObject mo in mSearcher.Get())
+                {
+                    System.Data.DataRow dr = dtDrivers.NewRow();
+                    dr["DeviceID"] = Convert.ToString(mo[WMI_PROPERTIES.DeviceID]);
+                    dr["DeviceName"] = Convert.ToString(mo[WMI_PROPERTIES.Name]);
+                    dr["Manufacturer"] = Convert.ToString(mo[WMI_PROPERTIES.Manufacturer]);
+                    dr["OldVersion"] = Convert.ToString(mo[WMI_PROPERTIES.DriverVersion]);
+                    dr["OldReleaseDate"] = FormatDriverDate(Convert.ToString(mo["DriverDate"]));
+                    dtDrivers.Rows.Add(dr);
+                }
+            }
+            catch
+            {
+            }
+        }
+
         public static string GetWMIBoardMaker()
         {
             string result = "";

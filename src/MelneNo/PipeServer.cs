@@ -32,9 +32,11 @@ namespace MelneNo
                 // A single read of at most 255 bytes, so longer messages arrive cut off.
                 int bytesRead = pipeServer.Read(buffer, 0, 255);
                 var Message = Encoding.UTF8.GetString(buffer, 0, bytesRead);
-                // Fires on the pool thread; with no handler attached this throws and is swallowed.
-                // The server then stops listening.
+                // Fires on the pool thread; with no handler attached this throws and is swallowed,
+                // and the server stops listening. Else this pipe closes and the next one listens.
                 PipeMessage(Message);
+                pipeServer.Close();
+                Listen(_pipeName);
              }
         catch { }
         }
