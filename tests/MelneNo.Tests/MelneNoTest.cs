@@ -101,25 +101,34 @@ namespace MelneNo.Tests
             return Drivers(form).Rows.Find(deviceId);
         }
 
-        /// <summary>Clicks the button and returns the text of the message box it shows, which it closes.</summary>
-        protected static string ClickForMessage(Control form, string button)
+        /// <summary>Runs act; when it shows a form of the type named, answer handles that form.</summary>
+        protected static void Answering(string formType, Action<Form> answer, Action act)
         {
-            string text = null;
             Timer timer = new Timer();
             timer.Interval = 50;
             timer.Tick += (s, e) =>
             {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
-                if (box != null)
+                Form shown = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == formType);
+                if (shown != null)
                 {
                     timer.Stop();
-                    text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                    box.Close();
+                    answer(shown);
                 }
             };
             timer.Start();
-            Find<Button>(form, button).PerformClick();
+            act();
             timer.Dispose();
+        }
+
+        /// <summary>Clicks the button and returns the text of the message box it shows, which it closes.</summary>
+        protected static string ClickForMessage(Control form, string button)
+        {
+            string text = null;
+            Answering("MessageBoxForm", box =>
+            {
+                text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                box.Close();
+            }, Find<Button>(form, button).PerformClick);
             return text;
         }
 
