@@ -175,9 +175,10 @@ namespace MelneNo
                         this.outdatedDrivers++;
                     }
                 }
-                AppProperties.SetAppRegString("last_scan_date", DateTime.Now.ToString());
+                string lastScanDate = DateTime.Now.ToString();
+                AppProperties.SetAppRegString("last_scan_date", lastScanDate);
                 AppProperties.SetAppRegString("nbr_outdt_drvs", this.outdatedDrivers.ToString());
-                this.lblLastScan.Text = "Last scan: " + AppProperties.GetAppRegString("last_scan_date");
+                this.lblLastScan.Text = "Last scan: " + lastScanDate;
                 this.lblOutdatedDrivers.Text = "Outdated drivers: " + this.outdatedDrivers;
                 AppAnalytics.SendPixel("scan", this.outdatedDrivers.ToString());
 
@@ -233,16 +234,19 @@ namespace MelneNo
                 this.outdatedDrivers = 0;
                 foreach (DataRow dr in this.dtDrivers.Rows)
                 {
-                    if (IsSelectedOutdated(dr) && dr["InstallStatusCode"].ToString() == "0")
+                    if (IsSelectedOutdated(dr))
                     {
-                        AppProperties.WriteInstalledDriverVersionToRegistry(dr["DeviceID"].ToString(), dr["NewVersion"].ToString());
-                        dr["DriverStatus"] = DRIVER_STATUS.UpToDate;
-                        dr["Selected"] = false;
-                        installed++;
-                    }
-                    else if (IsSelectedOutdated(dr))
-                    {
-                        message += Environment.NewLine + dr["DeviceName"] + ": " + dr["Errmsg"];
+                        if (dr["InstallStatusCode"].ToString() == "0")
+                        {
+                            AppProperties.WriteInstalledDriverVersionToRegistry(dr["DeviceID"].ToString(), dr["NewVersion"].ToString());
+                            dr["DriverStatus"] = DRIVER_STATUS.UpToDate;
+                            dr["Selected"] = false;
+                            installed++;
+                        }
+                        else
+                        {
+                            message += Environment.NewLine + dr["DeviceName"] + ": " + dr["Errmsg"];
+                        }
                     }
                     if (dr["DriverStatus"].ToString() == DRIVER_STATUS.UpdateAvailable)
                     {
