@@ -181,7 +181,7 @@ namespace MelneNo
                 using (Stream dataStream = request.GetRequestStream())
                 {
 
-                    byte[] postBytes = Encoding.ASCII.GetBytes(xmlDocumentRequest.OuterXml);
+                    byte[] postBytes = Encoding.UTF8.GetBytes(xmlDocumentRequest.OuterXml);
                     dataStream.Write(postBytes, 0, postBytes.Length);
                     dataStream.Close();
 
@@ -223,7 +223,7 @@ namespace MelneNo
                                         // other format is stored unchanged.
                                         if (DateTime.TryParseExact(dateString, "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out dtReleaseDate))
                                         {
-                                            dr["NewReleaseDate"] = dtReleaseDate.ToString("MM/dd/yyyy");
+                                            dr["NewReleaseDate"] = dtReleaseDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                                         }
                                         else
                                         {
@@ -264,7 +264,7 @@ namespace MelneNo
 
                 using (Stream dataStream = request.GetRequestStream())
                 {
-                    Byte[] postBytes = Encoding.ASCII.GetBytes(xmlDocumentRequest.OuterXml);
+                    Byte[] postBytes = Encoding.UTF8.GetBytes(xmlDocumentRequest.OuterXml);
                     dataStream.Write(postBytes, 0, postBytes.Length);
                     dataStream.Close();
 
@@ -391,8 +391,8 @@ namespace MelneNo
         }
 
         /// <summary>
-        /// This is shared by the async install-status call and its callback. A second call before
-        /// the callback runs replaces it, and the callback then ends the newer request.
+        /// The latest install-status request. Its callback gets the request it ends as the async
+        /// state, so a second call before the callback runs does not change which one it ends.
         /// </summary>
         static HttpWebRequest requestInstallCodes;
 
@@ -411,7 +411,7 @@ namespace MelneNo
                 
                 using (Stream dataStream = request.GetRequestStream())
                 {
-                    Byte[] postBytes = Encoding.ASCII.GetBytes(xmlDocumentRequest.OuterXml);
+                    Byte[] postBytes = Encoding.UTF8.GetBytes(xmlDocumentRequest.OuterXml);
                     dataStream.Write(postBytes, 0, postBytes.Length);
                     dataStream.Close();
 
@@ -519,7 +519,7 @@ namespace MelneNo
 
                 using (Stream dataStream = request.GetRequestStream())
                 {
-                    Byte[] postBytes = Encoding.ASCII.GetBytes(xmlDocumentRequest.OuterXml);
+                    Byte[] postBytes = Encoding.UTF8.GetBytes(xmlDocumentRequest.OuterXml);
                     dataStream.Write(postBytes, 0, postBytes.Length);
                     dataStream.Close();
 
@@ -580,13 +580,13 @@ namespace MelneNo
             {
                 using (Stream dataStream = requestInstallCodes.GetRequestStream())
                 {
-                    Byte[] postBytes = Encoding.ASCII.GetBytes(xmlDocumentRequest.OuterXml);
+                    Byte[] postBytes = Encoding.UTF8.GetBytes(xmlDocumentRequest.OuterXml);
                     dataStream.Write(postBytes, 0, postBytes.Length);
                     dataStream.Close();
                 }
 
                 // The callback runs on a thread-pool thread and does not report back to the UI.
-                requestInstallCodes.BeginGetResponse(new AsyncCallback(FinishWebRequestInstallCodes), null);
+                requestInstallCodes.BeginGetResponse(new AsyncCallback(FinishWebRequestInstallCodes), requestInstallCodes);
             }
             catch
             {
@@ -600,7 +600,7 @@ namespace MelneNo
             {
                 // The response is ended and closed only so the request completes and frees its
                 // connection. Its content and any errors are discarded.
-                requestInstallCodes.EndGetResponse(result).Close();
+                ((HttpWebRequest)result.AsyncState).EndGetResponse(result).Close();
             }
             catch
             {

@@ -61,7 +61,7 @@ namespace MelneNo
 
             foreach (KeyValuePair<string, string> p in querystringParams)
             {
-                qsp.Add(p.Key + "=" + p.Value);
+                qsp.Add(p.Key + "=" + Uri.EscapeDataString(p.Value));
             }
 
             String strQuerystring = "?" + String.Join("&", qsp.ToArray());

@@ -33,6 +33,7 @@ namespace MelneNo
                     }
                 }
                 catch { }
+                finally { myKey.Close(); }
             }
             return "";
         }
@@ -387,7 +388,7 @@ namespace MelneNo
             }
             catch
             {
-                result = "Unknown Size";
+                return "Unknown Size";
             }
             return result + " GB";
         }
@@ -429,13 +430,13 @@ namespace MelneNo
                 if (!string.IsNullOrEmpty(wmiDriverDate))
                 {
                     System.DateTime dtDate;
-                    if (wmiDriverDate.Contains("*+*"))
+                    if (wmiDriverDate.Contains("*+"))
                     {
                         // WMI retrieved date starts with yyyyMMdd
                         var dt = wmiDriverDate.Substring(0, 8);
                         if (DateTime.TryParseExact(dt, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out dtDate))
                         {
-                            retVal = dtDate.ToString("MM/dd/yyyy");
+                            retVal = dtDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else
                         {
@@ -446,7 +447,7 @@ namespace MelneNo
                     {
                         if (DateTime.TryParseExact(wmiDriverDate, "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out dtDate))
                         {
-                            retVal = dtDate.ToString("MM/dd/yyyy");
+                            retVal = dtDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                         }
                         else
                         {

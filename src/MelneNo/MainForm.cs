@@ -175,8 +175,9 @@ namespace MelneNo
                         this.outdatedDrivers++;
                     }
                 }
-                string lastScanDate = DateTime.Now.ToString();
-                AppProperties.SetAppRegString("last_scan_date", lastScanDate);
+                DateTime lastScanDate = DateTime.Now;
+                // Stored in the sortable form, which NotifyForm reads back in any culture.
+                AppProperties.SetAppRegString("last_scan_date", lastScanDate.ToString("s"));
                 AppProperties.SetAppRegString("nbr_outdt_drvs", this.outdatedDrivers.ToString());
                 this.lblLastScan.Text = "Last scan: " + lastScanDate;
                 this.lblOutdatedDrivers.Text = "Outdated drivers: " + this.outdatedDrivers;

@@ -30,13 +30,14 @@ namespace MelneNo
             try
             {
                 var pipeStream = (NamedPipeClientStream)iar.AsyncState;
-                // The callback owns the stream and closes it once the write completes.
+                // The callback owns the stream and closes it once the write completes or fails.
                 pipeStream.EndWrite(iar);
                 pipeStream.Flush();
                 pipeStream.Close();
                 pipeStream.Dispose();
             }
             catch (Exception) { }
+            finally { ((NamedPipeClientStream)iar.AsyncState).Dispose(); }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.IO.Pipes;
 using System.Text;
 using MelneNo;
@@ -28,17 +29,20 @@ namespace MelneNo
             {               
                 var pipeServer = (NamedPipeServerStream)iar.AsyncState;
                 pipeServer.EndWaitForConnection(iar);                   
-                var buffer = new byte[255];     
-                // A single read of at most 255 bytes, so longer messages arrive cut off.
-                int bytesRead = pipeServer.Read(buffer, 0, 255);
-                var Message = Encoding.UTF8.GetString(buffer, 0, bytesRead);
-                // Fires on the pool thread; with no handler attached this throws and is swallowed,
-                // and the server stops listening. Else this pipe closes and the next one listens.
+                var buffer = new MemoryStream();     
+                // Reads until the client closes its end, so a message of any length arrives whole.
+                pipeServer.CopyTo(buffer);
+                var Message = Encoding.UTF8.GetString(buffer.ToArray());
+                // Fires on the pool thread; with no handler attached this throws and is swallowed.
                 PipeMessage(Message);
-                pipeServer.Close();
-                Listen(_pipeName);
              }
         catch { }
+            finally
+            {
+                // Whether the read and the handler worked or not, this pipe closes and the next one listens.
+                ((NamedPipeServerStream)iar.AsyncState).Close();
+                Listen(_pipeName);
+            }
         }
     }
 }

@@ -21,6 +21,14 @@ namespace MelneNo.Tests
                 form.Hide();
             }
             Assert.False(new PipeClient().Send("show", MainForm.pipeName + "-none", 200));
+
+            string received = null, message = new string('\u00e9', 200);
+            PipeServer server = new PipeServer();
+            server.PipeMessage += text => received = text;
+            server.Listen(MainForm.pipeName + "-long");
+            Assert.True(new PipeClient().Send(message, MainForm.pipeName + "-long"));
+            WaitFor(() => received != null);
+            Assert.Equal(message, received);
         }
 
         [Fact]

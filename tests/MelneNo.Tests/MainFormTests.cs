@@ -31,6 +31,7 @@ namespace MelneNo.Tests
             Assert.Equal(2, form.outdatedDrivers);
             Assert.Equal(MainForm.DRIVER_STATUS.UpdateAvailable, Row(form, DeviceA)["DriverStatus"]);
             Assert.Equal(true, Row(form, DeviceB)["Selected"]);
+            Assert.Equal("02/01/2020", Row(form, DeviceB)["OldReleaseDate"]);
             Assert.Equal(MainForm.DRIVER_STATUS.UpToDate, Row(form, @"PCI\VEN_3333\1")["DriverStatus"]);
             Assert.Equal(MainForm.DRIVER_STATUS.UpToDate, Row(form, @"USB\VID_4444\1")["DriverStatus"]);
             Assert.Equal("2", AppProperties.GetAppRegString("nbr_outdt_drvs"));

@@ -47,7 +47,7 @@ namespace MelneNo.Tests
   <Win32_Processor Name=""AMD Ryzen 5 3600 @ 3.60GHz"" />
   <Win32_DisplayConfiguration Description=""Radeon RX 580"" />
   <Win32_PnPSignedDriver DeviceID=""" + DeviceA + @""" Name=""Network A"" Manufacturer=""A"" DriverVersion=""1.0.0.0"" DriverDate=""2020-01-01"" />
-  <Win32_PnPSignedDriver DeviceID=""" + DeviceB + @""" Name=""Display B"" Manufacturer=""B"" DriverVersion=""3.0.0.0"" DriverDate=""2020-02-01"" />
+  <Win32_PnPSignedDriver DeviceID=""" + DeviceB + @""" Name=""Display B"" Manufacturer=""B"" DriverVersion=""3.0.0.0"" DriverDate=""20200201000000.******+000"" />
   <Win32_PnPSignedDriver DeviceID=""PCI\VEN_3333\1"" Name=""Audio C"" Manufacturer=""C"" DriverVersion=""5.0.0.0"" DriverDate=""2020-03-01"" />
   <Win32_PnPSignedDriver DeviceID=""USB\VID_4444\1"" Name=""Mouse D"" Manufacturer=""D"" DriverVersion=""1.0.0.0"" DriverDate=""2020-04-01"" />
 </wmi>");
