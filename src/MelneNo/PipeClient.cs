@@ -33,8 +33,6 @@ namespace MelneNo
                 // The callback owns the stream and closes it once the write completes or fails.
                 pipeStream.EndWrite(iar);
                 pipeStream.Flush();
-                pipeStream.Close();
-                pipeStream.Dispose();
             }
             catch (Exception) { }
             finally { ((NamedPipeClientStream)iar.AsyncState).Dispose(); }
