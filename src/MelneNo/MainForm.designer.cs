@@ -109,7 +109,7 @@ namespace MelneNo
             ((ISupportInitialize) this.dgvDrivers).BeginInit();
             this.ctxTray.SuspendLayout();
             base.SuspendLayout();
-            this.pnlMenu.BackColor = Color.FromArgb(0, 120, 0xd7);
+            this.pnlMenu.BackColor = Color.FromArgb(0, 120, 215);
             this.pnlMenu.Controls.Add(this.btnOverview);
             this.pnlMenu.Controls.Add(this.btnDrivers);
             this.pnlMenu.Location = new Point(0, 0);
