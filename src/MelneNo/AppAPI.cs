@@ -20,7 +20,6 @@ namespace MelneNo
         public static void XMLCatalogRequest(XmlDocument xmlDocumentRequest, System.Data.DataTable dtDrivers)
         {
             XmlDeclaration xmldecl = xmlDocumentRequest.CreateXmlDeclaration("1.0", String.Empty, String.Empty);
-            XmlElement root = xmlDocumentRequest.DocumentElement;
             xmlDocumentRequest.AppendChild(xmldecl);
 
             XmlElement eltRequest = xmlDocumentRequest.CreateElement("request");
@@ -65,7 +64,6 @@ namespace MelneNo
         public static void XMLLicenseRequest(XmlDocument xmlDocumentRequest, string licenseKey)
         {
             XmlDeclaration xmldecl = xmlDocumentRequest.CreateXmlDeclaration("1.0", String.Empty, String.Empty);
-            XmlElement root = xmlDocumentRequest.DocumentElement;
             xmlDocumentRequest.AppendChild(xmldecl);
 
             XmlElement eltRequest = xmlDocumentRequest.CreateElement("request");
@@ -91,7 +89,6 @@ namespace MelneNo
         public static void XMLCheckForUpdatesRequest(XmlDocument xmlDocumentRequest)
         {
             XmlDeclaration xmldecl = xmlDocumentRequest.CreateXmlDeclaration("1.0", String.Empty, String.Empty);
-            XmlElement root = xmlDocumentRequest.DocumentElement;
             xmlDocumentRequest.AppendChild(xmldecl);
 
             XmlElement eltRequest = xmlDocumentRequest.CreateElement("request");
@@ -111,7 +108,6 @@ namespace MelneNo
         public static void XMLInstallationStatusRequest(XmlDocument xmlDocumentRequest, System.Data.DataTable dtDrivers)
         {
             XmlDeclaration xmldecl = xmlDocumentRequest.CreateXmlDeclaration("1.0", String.Empty, String.Empty);
-            XmlElement root = xmlDocumentRequest.DocumentElement;
             xmlDocumentRequest.AppendChild(xmldecl);
 
             XmlElement eltRequest = xmlDocumentRequest.CreateElement("request");

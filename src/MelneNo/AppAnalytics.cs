@@ -64,9 +64,7 @@ namespace MelneNo
                 qsp.Add(p.Key + "=" + Uri.EscapeDataString(p.Value));
             }
 
-            String strQuerystring = "?" + String.Join("&", qsp.ToArray());
-
-            return strQuerystring;
+            return "?" + String.Join("&", qsp.ToArray());
 
         }
     }

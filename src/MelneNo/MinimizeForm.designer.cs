@@ -110,7 +110,7 @@ namespace MelneNo
             this.txtQuestion.Size = new Size(449, 49);
             this.txtQuestion.TabIndex = 3;
             this.txtQuestion.Text = "Keep MelneNo running in the background so it can continue checking for drivers updates?";
-            this.pctInfo.Image = (Image) Resources.info;
+            this.pctInfo.Image = Resources.info;
             this.pctInfo.Location = new Point(23, 26);
             this.pctInfo.Margin = new Padding(0);
             this.pctInfo.Name = "pctInfo";

@@ -207,14 +207,14 @@ namespace MelneNo
             this.lblLastScan.Text = "Last scan: Wed , Feb 26 04:16:05";
             this.lblLastScan.TextAlign = ContentAlignment.MiddleLeft;
             this.pctGreenArrow.BackColor = Color.White;
-            this.pctGreenArrow.Image = (Image) Resources.notification_background;
+            this.pctGreenArrow.Image = Resources.notification_background;
             this.pctGreenArrow.Location = new Point(6, 33);
             this.pctGreenArrow.Name = "pctGreenArrow";
             this.pctGreenArrow.Size = new Size(366, 198);
             this.pctGreenArrow.TabIndex = 12;
             this.pctGreenArrow.TabStop = false;
             this.pctNotfAlert.BackColor = Color.White;
-            this.pctNotfAlert.Image = (Image) Resources.warning;
+            this.pctNotfAlert.Image = Resources.warning;
             this.pctNotfAlert.Location = new Point(13, 58);
             this.pctNotfAlert.Name = "pctNotfAlert";
             this.pctNotfAlert.Size = new Size(38, 38);
@@ -223,7 +223,7 @@ namespace MelneNo
             this.pctNotfAlert.TabStop = false;
             this.pctClose.BackColor = Color.Transparent;
             this.pctClose.Cursor = Cursors.Hand;
-            this.pctClose.Image = (Image) Resources.close_notif;
+            this.pctClose.Image = Resources.close_notif;
             this.pctClose.Location = new Point(345, 12);
             this.pctClose.Margin = new Padding(3, 4, 3, 4);
             this.pctClose.Name = "pctClose";
@@ -232,7 +232,7 @@ namespace MelneNo
             this.pctClose.TabStop = false;
             this.pctClose.Click += new EventHandler(this.pctClose_Click);
             this.pctLogo.BackColor = Color.Transparent;
-            this.pctLogo.Image = (Image) Resources.vdb_logo_notif;
+            this.pctLogo.Image = Resources.vdb_logo_notif;
             this.pctLogo.Location = new Point(4, 5);
             this.pctLogo.Margin = new Padding(3, 4, 3, 4);
             this.pctLogo.Name = "pctLogo";
