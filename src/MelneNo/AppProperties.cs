@@ -204,7 +204,7 @@ namespace MelneNo
             SetAppSubfolderRegString(INSTALLEDVERSIONS, DEFAULT, "101");
         }
 
-        public static string ReadInstalledOneNonPremiumDriverToRegistry()
+        public static string ReadInstalledOneNonPremiumDriverFromRegistry()
         {
             return GetAppSubfolderRegString(INSTALLEDVERSIONS, DEFAULT);
         }

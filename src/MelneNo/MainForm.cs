@@ -201,7 +201,7 @@ namespace MelneNo
                 this.dgvDrivers.EndEdit();
                 if (!premiumVersion)
                 {
-                    if (AppProperties.ReadInstalledOneNonPremiumDriverToRegistry() == "101")
+                    if (AppProperties.ReadInstalledOneNonPremiumDriverFromRegistry() == "101")
                     {
                         ShowMessage("The free version of MelneNo updates one driver. Click Buy Pro to update all your drivers.");
                         return;

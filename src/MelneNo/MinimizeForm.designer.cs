@@ -36,7 +36,7 @@ namespace MelneNo
             this.Close();
         }
 
-        private void chkAskAgain_CheckedChanged(object sender, EventArgs e)
+        private void chkDontAskAgain_CheckedChanged(object sender, EventArgs e)
         {
             this.dontAskAgain = this.chkDontAskAgain.Checked;
         }
@@ -99,7 +99,7 @@ namespace MelneNo
             this.chkDontAskAgain.TabIndex = 2;
             this.chkDontAskAgain.Text = "Don't ask again";
             this.chkDontAskAgain.UseVisualStyleBackColor = true;
-            this.chkDontAskAgain.CheckedChanged += new EventHandler(this.chkAskAgain_CheckedChanged);
+            this.chkDontAskAgain.CheckedChanged += new EventHandler(this.chkDontAskAgain_CheckedChanged);
             this.txtQuestion.BackColor = SystemColors.Control;
             this.txtQuestion.BorderStyle = BorderStyle.None;
             this.txtQuestion.Font = new Font("Microsoft Sans Serif", 14f);

@@ -45,9 +45,9 @@ namespace MelneNo
             try
             {
                 Screen primaryScreen = Screen.PrimaryScreen;
-                int Width = primaryScreen.WorkingArea.Right - base.Width - 2;
-                int Height = primaryScreen.WorkingArea.Bottom - base.ClientRectangle.Height - 5;
-                base.Location = new Point(Width, Height);
+                int left = primaryScreen.WorkingArea.Right - base.Width - 2;
+                int top = primaryScreen.WorkingArea.Bottom - base.ClientRectangle.Height - 5;
+                base.Location = new Point(left, top);
                 base.TopMost = true;
 
                 this.pctLogo.Parent = this.pctTitlebar;

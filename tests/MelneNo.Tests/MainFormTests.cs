@@ -85,7 +85,7 @@ namespace MelneNo.Tests
             Assert.Equal("2", row["InstallStatusCode"]);
             Assert.Contains("The system cannot find the file specified.", row["Errmsg"].ToString());
             Assert.Equal(2, form.outdatedDrivers);
-            Assert.Equal("", AppProperties.ReadInstalledOneNonPremiumDriverToRegistry());
+            Assert.Equal("", AppProperties.ReadInstalledOneNonPremiumDriverFromRegistry());
         }
 
         [Fact]
